@@ -28,7 +28,7 @@ namespace Sharp.Domain.Common
         /// Formula slots are 1-based: slot 1 sits at address 0 and each later slot is Formula.Size
         /// (416) bytes further, so slot 3 starts at 832.
         /// </summary>
-        protected int CalcFormulaAddr(int pos) { return sizeof(byte) * Formula.Size * (pos - 1); }
+        protected int CalcFormulaAddr(int pos) { return sizeof(byte) * Constants.Sharp.Formula.Size * (pos - 1); }
 
         public byte[] GetFormula(int pos)
         {
@@ -202,7 +202,7 @@ namespace Sharp.Domain.Common
 
         public byte[] GetTextos()
         {
-            byte[] buffer = new byte[Cadastro.Size];
+            byte[] buffer = new byte[Constants.Sharp.Cadastro.Size];
             _bd.ReadI2cEeprom((int)ExtEepromAddress.Cadastro, buffer);
             return buffer;
         }
@@ -351,7 +351,8 @@ namespace Sharp.Domain.Common
 
         /// <summary>
         /// Data shorter than one entry becomes a single end marker at the start of the log. Data
-        /// under 12000 bytes also sets the wrap flag to 255, so the log reads back as not wrapped.
+        /// under 12000 bytes is followed by an end marker and also sets the wrap flag to 255, so
+        /// the log reads back as not wrapped, with the entries written.
         /// </summary>
         public void PutAtividade(byte[] data)
         {
@@ -361,7 +362,10 @@ namespace Sharp.Domain.Common
                 _bd.WriteI2cEeprom(0x4140, data);
 
             if (data.Length < 12000)
+            {
+                _bd.WriteI2cEeprom(0x4140 + data.Length, new byte[] { 0xff });
                 _bd.WriteI2cEeprom(0x7018, new byte[] { 0xff });
+            }
         }
         #endregion
 

@@ -79,8 +79,8 @@ namespace Sharp.Domain.Common
     {
         private static void InsertClearEvent(ICpu cpu)
         {
-            // Writes one clear-log entry with the current time at index 0, then sets index 1's
-            // first byte to 0xFF as the end marker. This needs a buffer of at least 9 bytes.
+            // Writes one clear-log entry with the current time at index 0; the board's end
+            // marker after it is written by CpuUsbStream.PutAtividade.
             Entry.Model = cpu.Relatorio.Atividades.Model;
             Entry.Index = 0;
             DateTime dt = DateTime.Now;
@@ -89,15 +89,11 @@ namespace Sharp.Domain.Common
             Entry.Hora = dt.Hour;
             Entry.Minuto = dt.Minute;
             Entry.Status = LogStatus.ClearLog;
-
-            Entry.Index = 1;
-            Entry.Mes = 0xff;
         }
 
         private static void ClearAtividade(ICpu cpu)
         {
-            // Nine bytes hold the one clear entry plus the first byte of the end-marker entry.
-            cpu.Relatorio.Atividades = new Relatorio.Atividade(new byte[9]);
+            cpu.Relatorio.Atividades = new Relatorio.Atividade(new byte[8]);
             InsertClearEvent(cpu);
         }
 

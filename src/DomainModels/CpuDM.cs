@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Sharp.Domain.Models;
 using Sharp.Infra.Common;
 using Sharp.Domain.Common;
-using Sharp.Domain.Common.Helpers;
+using static Sharp.Domain.Common.Helpers;
 
 namespace Sharp.Domain.DomainModels
 {

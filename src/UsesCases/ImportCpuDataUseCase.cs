@@ -35,7 +35,7 @@ namespace Sharp.Domain.UsesCases
             {
                // Per-formula values set bit 256 and carry the index in the low byte, e.g. formula
                // 3 gives 256|2 = 258.
-               linq[i] = new OptionSelectableDTO((ImportOptionsEnum)(ImportOptionsEnum.FormulaCatMask | j), $"F{j + 1}. {cpu.Formulas[j].Nome}");
+               linq[i] = new OptionSelectableDTO((ImportOptionsEnum)((int)ImportOptionsEnum.FormulaCatMask | j), $"F{j + 1}. {cpu.Formulas[j].Nome}");
                j++;
             }
 

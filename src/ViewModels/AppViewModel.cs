@@ -328,7 +328,7 @@ namespace Sharp.Domain.ViewModels
 
         protected void DeleteBackupFile()
         {
-            File.Delete(_backupFileFullPath);
+            System.IO.File.Delete(_backupFileFullPath);
         }
 
         /// <summary>

@@ -17,7 +17,6 @@ using Sharp.Domain.Common;
 
 using Sharp.Infra.ViewModelHelpers;
 using Sharp.Infra.Comm.NewComm.Transport;
-using System.Windows.Controls;
 
 using Sharp.Infra.Common;
 using Sharp.Infra.Services;
@@ -97,7 +96,7 @@ namespace Sharp.Domain.ViewModels
             inStream.OnProgressChanged = onProgress;
             // The stream timeout grows with the board's formula count: CalcSize of that count with
             // 1500, doubled, in milliseconds.
-            int maxTimeMs = Constants.Sharp.Cpu.CalcSize(inStream.GetFormulasCount(), 1500) * 2;
+            int maxTimeMs = Common.Constants.Sharp.Cpu.CalcSize(inStream.GetFormulasCount(), 1500) * 2;
             inStream.Setup(maxTimeMs);
             return inStream;
         }

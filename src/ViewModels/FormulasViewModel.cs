@@ -235,6 +235,12 @@ namespace Sharp.Domain.ViewModels
     {
         private CpuDM _cpu;
 
+        public FormulasViewModel(CpuDM cpu) : base(cpu.Formulas)
+        {
+            _cpu = cpu;
+            _cpu.PropertyChanged += OnCpuPropertyChanged;
+        }
+
         /// <summary>
         /// Any change that adds, removes or reorders recipes on the device rebuilds the whole list.
         /// </summary>

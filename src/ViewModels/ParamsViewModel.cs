@@ -5,6 +5,7 @@ using Sharp.Infra.ViewModelHelpers;
 using Sharp.Infra.Common;
 using Sharp.Domain.DomainModels;
 using Sharp.Domain.Models;
+using ParamsDM = Sharp.Domain.DomainModels.V0_0_0.ParamsDM;
 
 namespace Sharp.Domain.ViewModels
 {

@@ -1,4 +1,5 @@
 using Sharp.Domain.Models;
+using Sharp.Domain.DomainModels;
 using Sharp.Infra.Common;
 using Sharp.Infra.Services.Services;
 using Sharp.Infra.ViewModelHelpers;
@@ -370,17 +371,13 @@ namespace Sharp.Domain.ViewModels
         private void Initialize()
         {
             ValInfo idInfo = new ValInfo("Passo");
-            // The type picker (_idOptEdit) is not created in the shown code before this line uses
-            // it.
+            _idOptEdit = new OptNumEdit(0, _idOpts.Length - 1, _idOpts, ExchangeId);
             _editArgs[0] = new ValUiEdit(_idOptEdit, idInfo);
         }
         public PassoEditViewModel(PassoViewModel vm, CpuDM cpu)
         {
             _cpu = cpu;
             _idvm = new PassoIdViewModel(vm.Id);
-            _vm = vm;
-            // _vm is already set to vm, so this setter skips UpdateEditor; editor setup for the
-            // first step happens only through a later Model change or type pick.
             Model = vm;
             Initialize();
         }

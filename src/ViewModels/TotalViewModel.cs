@@ -4,7 +4,7 @@ using Sharp.Domain.Models;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using Sharp.Infra.Common;
-using Sharp.Domain.Models.Relatorio.Total;
+using static Sharp.Domain.Models.Relatorio.Total;
 using System.ComponentModel;
 
 namespace Sharp.Domain.ViewModels

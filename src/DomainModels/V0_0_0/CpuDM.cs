@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Sharp.Domain.Models;
-using Sharp.Domain.Common.Helpers;
+using static Sharp.Domain.Common.Helpers;
 using Sharp.Domain.Common;
 
 namespace Sharp.Domain.DomainModels.V0_0_0

@@ -153,7 +153,7 @@ namespace Sharp.Domain.DomainModels.V0_0_0
         /// </summary>
         protected virtual byte[] GetTotais()
         {
-            var result = new ByteStream(Constants.Sharp.Total.CalcSize(_cpu.Formulas.Count));
+            var result = new ByteStream(Common.Constants.Sharp.Total.CalcSize(_cpu.Formulas.Count));
             foreach (var d in _cpu.Relatorio.Totais.Dosadores)
             {
                 // Counters are split into base-10000 halves: 123456 is written as 3456 then 12.

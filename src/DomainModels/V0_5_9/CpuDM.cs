@@ -1,5 +1,5 @@
 using Models = Sharp.Domain.Models;
-using Sharp.Domain.Common.Helpers;
+using static Sharp.Domain.Common.Helpers;
 using Sharp.Domain.Common;
 
 namespace Sharp.Domain.DomainModels.V0_5_9
@@ -22,6 +22,11 @@ namespace Sharp.Domain.DomainModels.V0_5_9
          var ub = new V0_0_0.CpuUnBuilder(_cpu, new FileCpuStream(file), ParamsDM.Unbuild);
          ub.UnBuild();
          Obj.SaveFile(file,path);
+      }
+      public override void Unbuild(ICpuInStream inStream , ICpuOutStream outStream=null)
+      {
+         var ub = new V0_0_0.CpuUnBuilder(_cpu, inStream, ParamsDM.Unbuild , outStream, outStream!=null);
+         ub.UnBuild();
       }
       public static CpuDM Build( ICpuOutStream st) =>
          new CpuDM(new V0_0_0.CpuBuilder(st, ParamsDM.Build).Create() as Models.V0_0_0.Cpu);

@@ -1,4 +1,3 @@
-using Models = Sharp.Domain.DomainModels.V0_0_0;
 using System.ComponentModel.DataAnnotations;
 using Sharp.Infra.Common;
 using Sharp.Domain.Models.V0_5_9;
@@ -7,6 +6,7 @@ using Sharp.Domain.Models;
 
 namespace Sharp.Domain.DomainModels.V0_5_9
 {
+   using Models = Sharp.Domain.DomainModels.V0_0_0;
    class ParamsDM : Models.ParamsDM
    {
       internal ParamsDM()

@@ -34,7 +34,7 @@ namespace Sharp.Domain.Models.V0_0_0
          Params = pars ?? new Params();
          Relatorio = new Relatorio();
          Relatorio.Totais.Formulas.Add(new Relatorio.Total.TotalFormula());
-         Relatorio.Atividades = new Relatorio.Atividade();
+         Relatorio.Atividades = new Relatorio.Atividade(new byte[0]);
       }
    }
 }
