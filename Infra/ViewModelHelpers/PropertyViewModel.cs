@@ -14,7 +14,8 @@ namespace Sharp.Infra.ViewModelHelpers
     /// One property of an object, or one element of an array or list property, made editable from
     /// its attributes. Its name comes from [Display]: "{0}" is the element's number from 1, and
     /// "{Method}" is what that method of the owner gives (for an element, called with its index).
-    /// An array or list gives a group, named by its category, with one child per element.
+    /// An array or list (but a multiple choice) gives a group, named by its category, with one
+    /// child per element.
     /// </summary>
     public class PropertyViewModel
     {
@@ -53,14 +54,15 @@ namespace Sharp.Infra.ViewModelHelpers
         internal static PropertyViewModel Create(object owner, PropertyInfo property)
         {
             var display = property.GetCustomAttribute<DisplayAttribute>(true);
+            string rawName = display?.Name ?? property.Name;
             string category = property.GetCustomAttribute<CategoryAttribute>(true)?.Category;
 
-            if (property.GetValue(owner) is IList list)
+            if (property.GetValue(owner) is IList list && property.GetCustomAttribute<MultiOptionsAttribute>(true) == null)
             {
                 var children = new List<PropertyViewModel>();
                 for (int i = 0; i < list.Count; i++)
                 {
-                    string childName = ResolveName(owner, display.Name, i);
+                    string childName = ResolveName(owner, rawName, i);
                     if (childName == null)
                         continue;
                     object element = list[i];
@@ -73,7 +75,7 @@ namespace Sharp.Infra.ViewModelHelpers
                     : new PropertyViewModel(category ?? property.Name, category, null, children.ToArray());
             }
 
-            string name = ResolveName(owner, display.Name, null);
+            string name = ResolveName(owner, rawName, null);
             return name == null ? null : Leaf(owner, property, null, name, display, category);
         }
 
@@ -108,7 +110,7 @@ namespace Sharp.Infra.ViewModelHelpers
             }
 
             var edit = CreateEdit(property, Exchange);
-            var info = new ValInfo(name, display.Description, category);
+            var info = new ValInfo(name, display?.Description, category);
             return new PropertyViewModel(name, category, edit == null ? null : new ValUiEdit(edit, info), null);
         }
 
@@ -178,8 +180,8 @@ namespace Sharp.Infra.ViewModelHelpers
     public static class Services
     {
         /// <summary>
-        /// One item per public property with [Display], base class first, in declaration order;
-        /// hidden items left out.
+        /// One item per public property with [Display] or an edit attribute, base class first, in
+        /// declaration order; hidden items left out.
         /// </summary>
         public static PropertyViewModel[] CreateItemVmArrayByProperties(object model)
         {
@@ -193,7 +195,8 @@ namespace Sharp.Infra.ViewModelHelpers
         {
             int Depth(Type t) => t == null ? 0 : Depth(t.BaseType) + 1;
             return type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                       .Where(p => p.GetCustomAttribute<DisplayAttribute>(true) != null)
+                       .Where(p => p.GetCustomAttributes(true).Any(a => a is DisplayAttribute ||
+                                                                        a.GetType().Namespace == typeof(OptionsAttribute).Namespace))
                        .OrderBy(p => Depth(p.DeclaringType))
                        .ThenBy(p => p.MetadataToken);
         }
