@@ -98,6 +98,7 @@ namespace Sharp.Example
                 };
                 while (dialog.Result == MessageBoxResult.None)
                     Thread.Sleep(50);
+                Console.WriteLine($"  fim: {dialog.CurrentProgress}/{dialog.MaxProgress}");
                 return;
             }
             if (dialog.ObjectToEdit != null)

@@ -131,11 +131,12 @@ namespace Sharp.Tests
                 uc.SelectedPasso = uc.EditingFormula[-1];
                 Assert.False(uc.RemovePassoCommand.CanExecute(null));
                 Assert.Equal(new[] { "Etapa", "Dosagem", "Tempo", "Aguardar Sinal" }, ((OptNumEdit)items[1].Edit.Edit).Options);
+                items[1].Value = 4;
                 items[1].Value = 3;
+                Assert.Equal("Etapa Dosagem Tempo Indefinido", string.Join(" ", uc.EditingFormula.Select(p => p.Type)));
                 var tempo = Services.CreateItemVmArrayByProperties(uc.EditingFormula[2]);
                 tempo[0].Value = 20;
                 tempo[1].Value = 1;
-                Assert.Equal(4, uc.EditingFormula.Count);
 
                 uc.SelectedPasso = uc.EditingFormula[0];
                 uc.InsertPassoCommand.ExecuteAsync(null).Wait();

@@ -184,17 +184,16 @@ namespace Sharp.Domain.Common
 
             int cnt = GetFormulasCount();
 
-            // With no formulas the overall total is also never written.
-            if (cnt == 0)
-                return;
+            if (cnt > 0)
+            {
+                buffer = strm.GetBytes(2 * cnt);
+                _bd.WriteI2cEeprom(
+                    (int)ExtEepromAddress.TotalFormulaExecs, buffer);
 
-            buffer = strm.GetBytes(2 * cnt);
-            _bd.WriteI2cEeprom(
-                (int)ExtEepromAddress.TotalFormulaExecs, buffer);
-
-            buffer = strm.GetBytes(2 * cnt);
-            _bd.WriteI2cEeprom(
-                (int)ExtEepromAddress.TotalFormulaCancels, buffer);
+                buffer = strm.GetBytes(2 * cnt);
+                _bd.WriteI2cEeprom(
+                    (int)ExtEepromAddress.TotalFormulaCancels, buffer);
+            }
 
             buffer = strm.GetBytes(4);
             _bd.WriteI2cEeprom((int)ExtEepromAddress.TotalGeralFormula, buffer);

@@ -25,7 +25,8 @@ namespace Sharp.Domain.Models
       {
          mNome = string.Copy(f.mNome);
          // Steps are deep-copied, so the clone shares no byte arrays with the source.
-         Passos = new List<Passo>(
+         Passos = new List<Passo>(Formula.MaxPassos);
+         Passos.AddRange(
             System.Linq.Enumerable.Select(f.Passos,
                                 item => (Passo)item.Clone()));
       }

@@ -106,6 +106,7 @@ namespace Sharp.Domain.UsesCases {
                 if (value != _selectedPasso.Type) {
                     var selectedIndex = _editingFormula.IndexOf(_selectedPasso);
                     _editingFormula[selectedIndex] = NewPassoDTO(value);
+                    SelectedPasso = _editingFormula[selectedIndex];
 
                     // If the trailing slot became a real step, a new empty slot is appended.
                     MantemUltimoPassoVazio();
