@@ -90,11 +90,11 @@ namespace Sharp.Tests
                 string path = s.PathOf("b.cpu");
                 s.App.SaveCpuViewModel.Execute(path);
 
-                var other = new Session();
-                other.App.OpenCpuViewModel.Execute(path);
-                Assert.Equal(path, other.App.FileName);
-                Assert.Equal(2, other.App.SelectedCpuVm.Model.Formulas.Count);
-                Assert.Equal(false, other.App.SelectedCpuVm.Model.Params.GetType().GetProperty("SelFormulaNaExec").GetValue(other.App.SelectedCpuVm.Model.Params));
+                s.New();
+                s.App.OpenCpuViewModel.Execute(path);
+                Assert.Equal(path, s.App.FileName);
+                Assert.Equal(2, s.App.SelectedCpuVm.Model.Formulas.Count);
+                Assert.Equal(false, s.App.SelectedCpuVm.Model.Params.GetType().GetProperty("SelFormulaNaExec").GetValue(s.App.SelectedCpuVm.Model.Params));
 
                 // A file of version 0.6.1.
                 Dictionary<string, byte[]> file;
@@ -104,13 +104,13 @@ namespace Sharp.Tests
                 file["i"] = new byte[] { 0, 6, 1, 0 };
                 using (var stream = File.Create(path))
                     formatter.Serialize(stream, file);
-                Assert.ThrowsAny<Exception>(() => other.App.OpenCpuViewModel.Execute(path));
-                Assert.Equal("Versão de arquivo não suportada", other.Titles().Last());
-                Assert.Equal(s.PathOf("b.cpu"), other.App.FileName);
+                Assert.ThrowsAny<Exception>(() => s.App.OpenCpuViewModel.Execute(path));
+                Assert.Equal("Versão de arquivo não suportada", s.Titles().Last());
+                Assert.Equal(path, s.App.FileName);
 
                 System.IO.File.WriteAllText(path, "not a configuration");
-                Assert.ThrowsAny<Exception>(() => other.App.OpenCpuViewModel.Execute(path));
-                Assert.StartsWith("Erro ao abrir arquivo", other.Dialogs[other.Dialogs.Count - 2].Message);
+                Assert.ThrowsAny<Exception>(() => s.App.OpenCpuViewModel.Execute(path));
+                Assert.StartsWith("Erro ao abrir arquivo", s.Dialogs[s.Dialogs.Count - 2].Message);
             }
         }
 
@@ -128,13 +128,13 @@ namespace Sharp.Tests
                 s.App.SaveBackup();
                 Assert.True(File.Exists(backup));
 
-                var after = new Session();
-                after.App.LoadBackup();
-                Assert.Equal(2, after.App.SelectedCpuVm.Model.Formulas.Count);
+                s.New();
+                s.App.LoadBackup();
+                Assert.Equal(2, s.App.SelectedCpuVm.Model.Formulas.Count);
                 Assert.False(File.Exists(backup));
 
                 s.App.SaveBackup();
-                after.App.IgnoreBackup();
+                s.App.IgnoreBackup();
                 Assert.False(File.Exists(backup));
             }
         }

@@ -60,7 +60,7 @@ namespace Sharp.Infra.Common
 
         public bool CanExecute(object parameter) => !_running && (_canExecute == null || _canExecute((T)parameter));
 
-        public void Execute(object parameter) => ExecuteAsync(parameter);
+        public void Execute(object parameter) => _ = ExecuteAsync(parameter);
 
         public async Task ExecuteAsync(object parameter)
         {
