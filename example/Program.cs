@@ -21,29 +21,33 @@ namespace Sharp.Example
             var app = new AppViewModel();
             app.Message += (sender, dialog) => Answer(dialog);
 
-            if (Environment.GetEnvironmentVariable("SHARP_SERIAL_BOARD") != null ||
-                Environment.GetEnvironmentVariable("SHARP_USB_BOARD") != null)
-                return RunBoard(app);
-
             try
             {
-                if (args.Length > 0 && args[0] != "-")
-                    app.OpenCpuViewModel.Execute(args[0]);
-                else
-                    app.NewCpuViewModel.Execute(null);
-                Print(app);
-                if (args.Length > 1)
-                {
-                    app.SaveCpuViewModel.Execute(args[1]);
-                    Console.WriteLine($"Salvo em {args[1]}");
-                }
-                return 0;
+                if (Environment.GetEnvironmentVariable("SHARP_SERIAL_BOARD") != null ||
+                    Environment.GetEnvironmentVariable("SHARP_USB_BOARD") != null)
+                    return RunBoard(app);
+                return RunFile(app, args);
             }
             catch (Exception ex)
             {
                 Console.WriteLine($"Erro: {ex.Message}");
                 return 1;
             }
+        }
+
+        private static int RunFile(AppViewModel app, string[] args)
+        {
+            if (args.Length > 0 && args[0] != "-")
+                app.OpenCpuViewModel.Execute(args[0]);
+            else
+                app.NewCpuViewModel.Execute(null);
+            Print(app);
+            if (args.Length > 1)
+            {
+                app.SaveCpuViewModel.Execute(args[1]);
+                Console.WriteLine($"Salvo em {args[1]}");
+            }
+            return 0;
         }
 
         private static int RunBoard(AppViewModel app)

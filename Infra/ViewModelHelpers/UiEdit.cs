@@ -212,7 +212,14 @@ namespace Sharp.Infra.ViewModelHelpers
             set => base.Value = value;
         }
 
-        public override string Text => Options[(int)Value - Min];
+        public override string Text
+        {
+            get
+            {
+                int index = (int)Value - Min;
+                return index >= 0 && index < Options.Length ? Options[index] : base.Text;
+            }
+        }
 
         protected override object Check(object value)
         {
