@@ -49,7 +49,8 @@ namespace Sharp.Infra.ViewModelHelpers
         public string Text => Edit?.Edit.Text;
 
         /// <summary>
-        /// The item for the property, or null when its name resolves to null (a hidden item).
+        /// The item for the property, or null when it is hidden: its name resolves to null, or it is
+        /// a list with no element shown.
         /// </summary>
         internal static PropertyViewModel Create(object owner, PropertyInfo property)
         {
