@@ -66,9 +66,8 @@ namespace Sharp.Tests
                 var vm = s.New();
                 vm.Model.Formulas[0].Passos[0] = new Passo(PassoId.Etapa, 2);
                 vm.Model.NewFormula();
-                var f = vm.SelectedFormula;
                 var list = vm.Formulas;
-                f = vm.SelectedFormula;
+                var f = vm.SelectedFormula;
                 Assert.Equal(new[] { "1. Etapa PRE-LAVAGEM", "2.    ---Vazio---" }, f.Passos.Select(p => p.DisplayMember));
 
                 f.Nome.Value = "ALVEJAR";
