@@ -319,6 +319,7 @@ namespace Sharp.Tests
                 s.App.SaveCpuViewModel.Execute(path);
 
                 var vm = s.New();
+                Assert.Single(vm.Formulas);
                 MultiOptionsEdit options = null;
                 s.Answer = d =>
                 {
@@ -334,6 +335,11 @@ namespace Sharp.Tests
                 Assert.Equal(77, ((ParamsDM)vm.Model.Params).Capacidade);
                 Assert.Equal(500, vm.Model.Params.Vazao[0]);
                 Assert.Equal("PRODUTO1", vm.Model.Cadastro.Produtos[0].s);
+                vm.AddFormula.ExecuteAsync(null).Wait();
+                Assert.Same(vm.Model.Formulas[2], vm.SelectedFormula.Model.Model);
+                vm.Model.Params.Copy(source.Params);
+                vm.Model.Params.Vazao[1] = 7;
+                Assert.Equal(100, source.Params.Vazao[1]);
 
                 vm = s.New();
                 s.Answer = d => MessageBoxResult.Cancel;

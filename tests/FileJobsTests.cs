@@ -60,6 +60,7 @@ namespace Sharp.Tests
         {
             using (var s = new Session())
             {
+                Assert.False(s.App.SaveCpuViewModel.CanExecute(s.PathOf("a.cpu")));
                 var saved = Edited(s).Model;
                 saved.ClearRelatorio();
                 saved.Relatorio.Totais.Dosadores[1] = 123456;

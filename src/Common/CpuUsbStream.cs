@@ -382,8 +382,8 @@ namespace Sharp.Domain.Common
         }
 
         /// <summary>
-        /// Each Setup adds its event handler again and nothing removes it, so repeated setups on
-        /// the same board raise progress more than once per byte.
+        /// Each Setup adds its event handler to the board and the matching End removes it, so
+        /// repeated transfers raise progress once per byte.
         /// </summary>
         void ICpuInStream.Setup()
         {
@@ -403,12 +403,14 @@ namespace Sharp.Domain.Common
         /// </summary>
         void ICpuInStream.End()
         {
+            _bd.OnDataSent -= OnDataSent;
             _dataCount = _totalDataCount;
             UpdateProgress();
             _totalDataCount = 0;
         }
         void ICpuOutStream.End()
         {
+            _bd.OnDataReceived -= OnDataReceived;
             _dataCount = _totalDataCount;
             UpdateProgress();
             _totalDataCount = 0;

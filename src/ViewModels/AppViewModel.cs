@@ -30,11 +30,12 @@ namespace Sharp.Domain.ViewModels
     {
         public AppViewModel()
         {
-            // New, open and save are given no can-execute predicate, while connect and edit use
-            // the async command type with state-based predicates.
+            // New and open are given no can-execute predicate, save needs a selected
+            // configuration, while connect and edit use the async command type with state-based
+            // predicates.
             NewCpuViewModel = new RelayCommand(ExecuteNewCpu, (Func<bool>)null);
             OpenCpuViewModel = new RelayCommand<string>(ExecuteOpenCpuFile, (Func<string, bool>)null);
-            SaveCpuViewModel = new RelayCommand<string>(ExecuteSaveCpu, (Func<string, bool>)null);
+            SaveCpuViewModel = new RelayCommand<string>(ExecuteSaveCpu, path => SelectedCpuVm != null);
             ConnectCpu = new RelayCommandAsync(ExecuteConnectCpu, CanExecuteConnectCpu);
             EditConnectedCpu = new RelayCommandAsync(ExecuteEditUsbCpu, CanExecuteEditUsbCpu);
             SendToConnectedCpu = new RelayCommand(ExecuteSendToUsbCpu, CanExecuteSendToUsbCpu);
@@ -122,8 +123,8 @@ namespace Sharp.Domain.ViewModels
         }
 
         /// <summary>
-        /// Writes the selected model to path, so SelectedCpuVm must already be set by New, Open, a
-        /// loaded backup or a connected unit.
+        /// Writes the selected model to path; the command can execute only once SelectedCpuVm is
+        /// set by New, Open, a loaded backup or a connected unit.
         /// </summary>
         private void ExecuteSaveCpu(string path)
         {

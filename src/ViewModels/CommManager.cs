@@ -34,7 +34,7 @@ namespace Sharp.Domain.ViewModels
         private SerialBoardEb43Comm _serialComm;
         /// <summary>
         /// The transport that won detection; null whenever no board is attached, and the only
-        /// transport released by StopCommnunicator and Dispose.
+        /// transport released by StopCommnunicator.
         /// </summary>
         private BoardEb43Comm _communicator;
         private bool _usbLogEn = false;
@@ -103,7 +103,7 @@ namespace Sharp.Domain.ViewModels
 
         public async void Run()
         {
-            while (true)
+            while (!disposedValue)
             {
                 switch (State)
                 {
@@ -122,10 +122,10 @@ namespace Sharp.Domain.ViewModels
                 {
                     // A single false reading is not trusted: the device is checked again after 200
                     // ms, and only a second false reading disconnects.
-                    if (_communicator.IsDeviceConnected == false)
+                    if (_communicator?.IsDeviceConnected == false)
                     {
                         await Task.Delay(200);
-                        if (_communicator.IsDeviceConnected == false)
+                        if (_communicator?.IsDeviceConnected == false)
                         {
                             SendStatus("");
                             OnDisconnected();
@@ -229,9 +229,9 @@ namespace Sharp.Domain.ViewModels
         public void OnConnected() { }
 
         /// <summary>
-        /// Probes serial first, then USB, with the stored host window. A successful Connect
-        /// disposes the other candidate and makes the connected one the communicator, which moves
-        /// the state to Plugged.
+        /// Probes serial first, then USB only when serial did not connect, with the stored host
+        /// window. A successful Connect disposes the other candidate and makes the connected one
+        /// the communicator, which moves the state to Plugged.
         /// </summary>
         protected void OnUsbTaskDisconnect()
         {
@@ -253,8 +253,7 @@ namespace Sharp.Domain.ViewModels
                 _usbComm?.Dispose();
                 StartCommnunicator(_serialComm);
             }
-
-            if (_usbComm.Connect(_pHostWin))
+            else if (_usbComm.Connect(_pHostWin))
             {
                 _serialComm?.Dispose();
                 StartCommnunicator(_usbComm);
@@ -395,8 +394,9 @@ namespace Sharp.Domain.ViewModels
         }
 
         /// <summary>
-        /// Only managed cleanup exists: a Dispose call releases the communicator, while the
-        /// finalizer path only marks the object disposed.
+        /// Only managed cleanup exists: a Dispose call releases the communicator and both
+        /// candidates and ends the Run loop at its next pass, while the finalizer path only marks
+        /// the object disposed.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -405,6 +405,8 @@ namespace Sharp.Domain.ViewModels
                 if (disposing)
                 {
                     _communicator?.Dispose();
+                    _serialComm?.Dispose();
+                    _usbComm?.Dispose();
                 }
 
                 disposedValue = true;

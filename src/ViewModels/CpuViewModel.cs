@@ -439,15 +439,15 @@ namespace Sharp.Domain.ViewModels
             {
                 // The file is loaded into a separate CpuDM, and the use case brings its data into
                 // the current model. Only after that succeeds are the cached child view models
-                // dropped, so they rebuild from the new data; _formulas is kept, and a failure
-                // leaves every cache as it was.
+                // dropped, so they rebuild from the new data, and the editor is replaced by an empty
+                // one; _formulas is kept, and a failure leaves every cache as it was.
                 ImportCpuDataUseCase uCase = new ImportCpuDataUseCase(CpuDM.Build(path), Model);
 
                 uCase.Execute();
                 this._cadvm = null;
                 this._relatVm = null;
                 this._paramsVm = null;
-                this._selectedFormula = null;
+                this.SelectedFormula = new FormulaViewModel(this.Model);
             }
             catch (VersionNotSupportedException ex)
             {

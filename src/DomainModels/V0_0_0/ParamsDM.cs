@@ -205,7 +205,7 @@ namespace Sharp.Domain.DomainModels.V0_0_0
         public virtual IParams Model { get => _model; set { _model = value; } }
         /// <summary>
         /// toCopy must be a ParamsDM; any other type gives null and a NullReferenceException. Vazao
-        /// is assigned by reference, so both objects share one array.
+        /// is copied into a new array, so the two objects share none.
         /// </summary>
         public virtual void Copy(IParamsDM toCopy)
         {
@@ -218,7 +218,7 @@ namespace Sharp.Domain.DomainModels.V0_0_0
             this.FiltroCont = t.FiltroCont;
             this.VolumePorKg = t.VolumePorKg;
             this.Prioridade = t.Prioridade;
-            this.Vazao = t.Vazao;
+            this.Vazao = (ushort[])t.Vazao.Clone();
             this.Dos8Junto = t.Dos8Junto;
             this.FlushTAntes = t.FlushTAntes;
             this.FlushTDepois = t.FlushTDepois;
