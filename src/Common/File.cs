@@ -192,7 +192,7 @@ namespace Sharp.Domain.Common
         }
 
         internal bool IsinAdmMode { get; set; }
-        internal bool IsReporOnlyEnabled { get; set; }
+        internal bool IsReportOnlyEnabled { get; set; }
 
         public string GetAppVersionString()
         {

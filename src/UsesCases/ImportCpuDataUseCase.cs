@@ -21,13 +21,13 @@ namespace Sharp.Domain.UsesCases
             // One slot each for params, calibration, texts and "all formulas", one more for the
             // report only in admin mode, then one per source formula.
             int size = (Common.Helpers.Obj.IsinAdmMode ? 5 : 4) + cpu.Formulas.Count;
-            var linq = new OptionSelectableDTO[size];
+            var options = new OptionSelectableDTO[size];
             int i = 0;
-            linq[i++] = new OptionSelectableDTO(ImportOptionsEnum.Params, "Parâmetros", true);
-            linq[i++] = new OptionSelectableDTO(ImportOptionsEnum.Calib, "Calibração da vazão");
-            linq[i++] = new OptionSelectableDTO(ImportOptionsEnum.Textos, "Textos", true);
-            if(Common.Helpers.Obj.IsinAdmMode) linq[i++] = new OptionSelectableDTO(ImportOptionsEnum.Relatorio, "Relatório", true);
-            linq[i++] = new OptionSelectableDTO(ImportOptionsEnum.Formulas, "Todas as fórmulas");
+            options[i++] = new OptionSelectableDTO(ImportOptionsEnum.Params, "Parâmetros", true);
+            options[i++] = new OptionSelectableDTO(ImportOptionsEnum.Calib, "Calibração da vazão");
+            options[i++] = new OptionSelectableDTO(ImportOptionsEnum.Textos, "Textos", true);
+            if(Common.Helpers.Obj.IsinAdmMode) options[i++] = new OptionSelectableDTO(ImportOptionsEnum.Relatorio, "Relatório", true);
+            options[i++] = new OptionSelectableDTO(ImportOptionsEnum.Formulas, "Todas as fórmulas");
 
             // j counts source formulas while i fills the remaining slots, so j runs
             // 0..Formulas.Count-1.
@@ -35,13 +35,13 @@ namespace Sharp.Domain.UsesCases
             {
                // Per-formula values set bit 256 and carry the index in the low byte, e.g. formula
                // 3 gives 256|2 = 258.
-               linq[i] = new OptionSelectableDTO((ImportOptionsEnum)((int)ImportOptionsEnum.FormulaCatMask | j), $"F{j + 1}. {cpu.Formulas[j].Nome}");
+               options[i] = new OptionSelectableDTO((ImportOptionsEnum)((int)ImportOptionsEnum.FormulaCatMask | j), $"F{j + 1}. {cpu.Formulas[j].Nome}");
                j++;
             }
 
             // The options are held in a static field so the MultiOptions attribute can fetch them
             // via GetSelectableOptions; Dispose clears them.
-            _options = linq.ToArray();
+            _options = options.ToArray();
             return new ImportOptions();
          }
 
@@ -76,13 +76,13 @@ namespace Sharp.Domain.UsesCases
       }
       protected List<int> Request()
       {
-         using(var dtoted = ImportOptions.Create(_src))
+         using(var options = ImportOptions.Create(_src))
          {
-            DialogUtils.ImportOptions(dtoted);
+            DialogUtils.ImportOptions(options);
             if(DialogUtils.LastResult == MessageBoxResult.OK)
             {
                //As opções selecionadas para exportar
-               return dtoted.SelectedValues;
+               return options.SelectedValues;
             }
          }
          //Somente os parâmetros são exportados

@@ -60,8 +60,8 @@ namespace Sharp.Domain.ViewModels
         /// </summary>
         public bool ReportOnly
         {
-            get { return Common.Helpers.Obj.IsReporOnlyEnabled; }
-            set { Common.Helpers.Obj.IsReporOnlyEnabled = value; }
+            get { return Common.Helpers.Obj.IsReportOnlyEnabled; }
+            set { Common.Helpers.Obj.IsReportOnlyEnabled = value; }
         }
 
         private void RaiseMessage(DialogViewModel e)

@@ -6,8 +6,7 @@ using Sharp.Domain.Models;
 
 namespace Sharp.Domain.DomainModels.V0_5_9
 {
-   using Models = Sharp.Domain.DomainModels.V0_0_0;
-   class ParamsDM : Models.ParamsDM
+   class ParamsDM : V0_0_0.ParamsDM
    {
       internal ParamsDM()
       {
@@ -17,7 +16,7 @@ namespace Sharp.Domain.DomainModels.V0_5_9
       {
 
       }
-      [Display(Name = "Máquina pode cancelar formula?"), Options(typeof(bool), 0, 1, typeof(Models.ParamsDM.YesNo))]
+      [Display(Name = "Máquina pode cancelar formula?"), Options(typeof(bool), 0, 1, typeof(V0_0_0.ParamsDM.YesNo))]
       [Category("Sistema")]
       public bool SelFormulaNaExec
       {
@@ -36,9 +35,9 @@ namespace Sharp.Domain.DomainModels.V0_5_9
          // A base-typed source lacks SelFormulaNaExec, so that path resets first to give it the
          // default.
          if(toCopy is ParamsDM) Copy(toCopy as ParamsDM);
-         else Copy(toCopy as Models.ParamsDM);
+         else Copy(toCopy as V0_0_0.ParamsDM);
       }
-      public void Copy(Models.ParamsDM toCopy)
+      public void Copy(V0_0_0.ParamsDM toCopy)
       {
          Reset();
          base.Copy(toCopy);
@@ -55,7 +54,7 @@ namespace Sharp.Domain.DomainModels.V0_5_9
       }
       internal static Params Build(byte[] data)
       {
-         var baseParams = new Models.ParamsDM(Models.ParamsUtils.Build(data));
+         var baseParams = new V0_0_0.ParamsDM(V0_0_0.ParamsUtils.Build(data));
          var model = new Params();
          var dm = new ParamsDM(model);
          // Base fields are decoded first, then bit 5 of byte 0 is read over them.
@@ -68,7 +67,7 @@ namespace Sharp.Domain.DomainModels.V0_5_9
       internal static byte[] Unbuild(IParams pars)
       {
          var model = pars as Params;
-         byte[] baseData = Models.ParamsUtils.Unbuild(model);
+         byte[] baseData = V0_0_0.ParamsUtils.Unbuild(model);
          int ni = 0;
          byte bp = (byte)ParamsUtils.ParamFieldBit.SelFormulaNaExecMask;
          // Sets or clears only bit 5 and leaves the other bits of byte 0 as the base encoder wrote
