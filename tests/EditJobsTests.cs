@@ -13,14 +13,14 @@ using Xunit;
 namespace Sharp.Tests
 {
     /// <summary>
-    /// Jobs 9 to 17: the editing screens over an open configuration.
+    /// The editing screens over an open configuration.
     /// </summary>
     public class EditJobsTests
     {
         private static IValEdit Edit(ItemUiEdit item) => ((ValUiEdit)item).Edit;
 
         [Fact]
-        public void Job09_FormulaList()
+        public void FormulaList()
         {
             using (var s = new Session())
             {
@@ -59,7 +59,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job10_EditFormula()
+        public void EditFormula()
         {
             using (var s = new Session())
             {
@@ -111,7 +111,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job11_EditFormulaOnWorkingCopy()
+        public void EditFormulaOnWorkingCopy()
         {
             using (var s = new Session())
             {
@@ -151,7 +151,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job12_EditTexts()
+        public void EditTexts()
         {
             using (var s = new Session())
             {
@@ -176,7 +176,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job13_EditParameters()
+        public void EditParameters()
         {
             using (var s = new Session())
             {
@@ -226,7 +226,7 @@ namespace Sharp.Tests
         };
 
         [Fact]
-        public void Job14_Report()
+        public void Report()
         {
             using (var s = new Session())
             {
@@ -256,7 +256,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job15_ClearReport()
+        public void ClearReport()
         {
             using (var s = new Session())
             {
@@ -281,7 +281,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job16_ClearAll()
+        public void ClearAll()
         {
             using (var s = new Session())
             {
@@ -305,7 +305,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job17_ImportFromFile()
+        public void ImportFromFile()
         {
             using (var s = new Session())
             {

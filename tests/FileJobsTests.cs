@@ -13,12 +13,12 @@ using Xunit;
 namespace Sharp.Tests
 {
     /// <summary>
-    /// Jobs 1 to 4 and 18: new, save, open, crash backup, modes and version.
+    /// New, save, open, crash backup, modes and version.
     /// </summary>
     public class FileJobsTests
     {
         [Fact]
-        public void Job01_NewConfiguration()
+        public void NewConfiguration()
         {
             using (var s = new Session())
             {
@@ -56,7 +56,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job02_SaveToFile()
+        public void SaveToFile()
         {
             using (var s = new Session())
             {
@@ -81,7 +81,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job03_OpenFile()
+        public void OpenFile()
         {
             using (var s = new Session())
             {
@@ -116,7 +116,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job04_CrashBackup()
+        public void CrashBackup()
         {
             string backup = Path.Combine(Path.GetDirectoryName(typeof(AppViewModel).Assembly.Location), "_temp.bk");
             File.Delete(backup);
@@ -141,7 +141,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Job18_ModesAndVersion()
+        public void ModesAndVersion()
         {
             using (var s = new Session())
             {
