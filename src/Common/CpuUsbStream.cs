@@ -269,8 +269,7 @@ namespace Sharp.Domain.Common
             buffer[2] = (byte)(dt.Month);
             buffer[6] = (byte)((dt.DayOfWeek != 0) ? (byte)dt.DayOfWeek : 7);
 
-            byte[] aux = buffer;
-            _bd.WriteRam((int)RamAddress.Time, aux);
+            _bd.WriteRam((int)RamAddress.Time, buffer);
 
             Thread.Sleep(2000);
             dt = DateTime.Now;
@@ -285,8 +284,7 @@ namespace Sharp.Domain.Common
                 (dt.DayOfWeek != 0) ? (byte)dt.DayOfWeek : (byte)7,
             };
 
-            aux = buffer;
-            _bd.WriteRam((int)RamAddress.Time, aux);
+            _bd.WriteRam((int)RamAddress.Time, buffer);
         }
 
         /// <summary>

@@ -223,10 +223,10 @@ namespace Sharp.Domain.Common
             string letter = ci.SourceType == CpuInfo.Type.Cpu ? "a" : "o";
             SendMessage(new DialogViewModel(
                 $"Versão de {src} não suportada",
-                $"{$"Esta {src} é de uma versão não suportada por este aplicativo"}\n" +
-                $"{$"Entre em contato com o seu forneceder para obter a última versão."}\n\n" +
-                $"{$"Versão d{letter} {src}: {ci.GetVersionString()}"}\n" +
-                $"{$"Versão máxima suportada: {Domain.Common.Helpers.Obj.GetAppVersionString()}"}",
+                $"Esta {src} é de uma versão não suportada por este aplicativo\n" +
+                "Entre em contato com o seu forneceder para obter a última versão.\n\n" +
+                $"Versão d{letter} {src}: {ci.GetVersionString()}\n" +
+                $"Versão máxima suportada: {Domain.Common.Helpers.Obj.GetAppVersionString()}",
                 MessageBoxImage.Error,
                 null,
                 MessageBoxButton.OK

@@ -26,11 +26,9 @@ namespace Sharp.Domain.Models
          /// </summary>
          public Total(int formCount)
          {
-            int i = 0;
             while(Formulas.Count < formCount)
             {
                Formulas.Add(new TotalFormula());
-               i++;
             }
             Formulas.Capacity = 40;
          }

@@ -33,8 +33,8 @@ namespace Sharp.Domain.ViewModels
             // New and open are given no can-execute predicate, save needs a selected
             // configuration, while connect and edit use the async command type with state-based
             // predicates.
-            NewCpuViewModel = new RelayCommand(ExecuteNewCpu, (Func<bool>)null);
-            OpenCpuViewModel = new RelayCommand<string>(ExecuteOpenCpuFile, (Func<string, bool>)null);
+            NewCpuViewModel = new RelayCommand(ExecuteNewCpu, null);
+            OpenCpuViewModel = new RelayCommand<string>(ExecuteOpenCpuFile, null);
             SaveCpuViewModel = new RelayCommand<string>(ExecuteSaveCpu, path => SelectedCpuVm != null);
             ConnectCpu = new RelayCommandAsync(ExecuteConnectCpu, CanExecuteConnectCpu);
             EditConnectedCpu = new RelayCommandAsync(ExecuteEditUsbCpu, CanExecuteEditUsbCpu);

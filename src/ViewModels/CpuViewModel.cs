@@ -101,8 +101,8 @@ namespace Sharp.Domain.ViewModels
                     {
                         // With volume per kg, Arg2w holds tenths: 125 gives "12,5ml/kg". Otherwise
                         // Arg2w is shown as whole ml.
-                        str = string.Format("   - Dosar {0},{1}ml/kg de {2}", (int)(passoVm.Arg2w/10), 
-                                                                          (int)(passoVm.Arg2w % 10),
+                        str = string.Format("   - Dosar {0},{1}ml/kg de {2}", passoVm.Arg2w/10, 
+                                                                          passoVm.Arg2w % 10,
                                                                           this.Model.Cadastro.Produtos[passoVm.Arg1 - 1].s);
                     }
                     break;

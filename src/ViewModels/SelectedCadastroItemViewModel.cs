@@ -69,8 +69,7 @@ namespace Sharp.Domain.ViewModels
         {
             // Returns the array itself, not a copy, and its slot is replaced whenever the editor
             // is rebuilt.
-            ItemUiEdit[] edits = _uiEd;
-            return edits;
+            return _uiEd;
         }
     }
 }

@@ -172,7 +172,6 @@ namespace Sharp.Domain.DomainModels.V0_0_0
 
         protected virtual IParams GetParams()
         {
-            IParams result = new Sharp.Domain.Models.V0_0_0.Params();
             byte[] arr = DoComm(_outStream.GetParams);
 
             return _paramBuilder(arr);

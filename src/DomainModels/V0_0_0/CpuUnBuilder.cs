@@ -106,7 +106,6 @@ namespace Sharp.Domain.DomainModels.V0_0_0
         {
             Formula f = _cpu.Formulas[pos-1];
             if (data ==null) data = new ByteStream(416);
-            string s = f.Nome;
             int size = 16;   //MaxLength
             data.Put(f.Nome,     size, '\0');
             foreach (Passo p in f.Passos)
