@@ -56,7 +56,7 @@ namespace Sharp.Domain.Common
         /// </summary>
         public byte[] GetAtividade()
         {
-            int dataLenth = sizeof(byte) * Constants.Sharp.Log.EntrySize * 1500;
+            int dataLenth = sizeof(byte) * Constants.Sharp.Log.EntrySize * Constants.Sharp.Log.Count;
 
             byte[] buffer = new byte[sizeof(byte) * Constants.Sharp.Log.EntrySize * 150];
             ByteStream strm = new ByteStream(dataLenth);
@@ -73,7 +73,7 @@ namespace Sharp.Domain.Common
             // while the log has not wrapped.
             bool HasLast()
             {
-                for (int b = 0; b < buffer.Length; b += 8)
+                for (int b = 0; b < buffer.Length; b += Constants.Sharp.Log.EntrySize)
                 {
                     if (buffer[b] == 255 && !isFull)
                         return true;
@@ -96,13 +96,13 @@ namespace Sharp.Domain.Common
             // Stopping early leaves the tail of the 12000-byte buffer unread, so the last entry's
             // first byte is forced to the end marker.
             if (i < 10)
-                ret[11992] = 255;
+                ret[dataLenth - Constants.Sharp.Log.EntrySize] = 255;
 
             int size = 0;
 
             // Counts the entries before the first 255 marker; size ends up as 1500 when no marker
             // is found.
-            for (i = 0; i < dataLenth; i += 8)
+            for (i = 0; i < dataLenth; i += Constants.Sharp.Log.EntrySize)
             {
                 if (ret[i] == 255)
                     break;
@@ -112,11 +112,11 @@ namespace Sharp.Domain.Common
             // In a wrapped log the oldest entry sits just after the marker. The copy moves it to
             // the front and drops the marker entry, so the result is 11992 bytes (1499 entries).
             // For example, size 10 copies bytes 88..11999 first and then bytes 0..79.
-            if (isFull && size != 1500)
+            if (isFull && size != Constants.Sharp.Log.Count)
             {
-                byte[] rotated = new byte[11992];
-                var sz = (size + 1) * 8;
-                var cnt = 12000 - sz;
+                byte[] rotated = new byte[dataLenth - Constants.Sharp.Log.EntrySize];
+                var sz = (size + 1) * Constants.Sharp.Log.EntrySize;
+                var cnt = dataLenth - sz;
 
                 Array.Copy(ret, sz, rotated, 0, cnt);
 
@@ -133,7 +133,7 @@ namespace Sharp.Domain.Common
             {
                 // An unwrapped log is cut to its valid entries only, so an empty log gives a
                 // zero-length array.
-                Array.Resize(ref ret, size * 8);
+                Array.Resize(ref ret, size * Constants.Sharp.Log.EntrySize);
             }
 
             return ret;
@@ -146,7 +146,7 @@ namespace Sharp.Domain.Common
         /// </summary>
         public byte[] GetTotais()
         {
-            byte[] buffer = new byte[32];
+            byte[] buffer = new byte[Total.DosersTotalSize];
             _bd.ReadI2cEeprom((int)ExtEepromAddress.TotalDosadores, buffer);
 
             int cnt = GetFormulasCount();
@@ -156,7 +156,7 @@ namespace Sharp.Domain.Common
 
             if (cnt > 0)
             {
-                int sizeEx = 2 * cnt;
+                int sizeEx = Total.FormulaExecsSize * cnt;
                 buffer = new byte[sizeEx];
                 _bd.ReadI2cEeprom((int)ExtEepromAddress.TotalFormulaExecs, buffer);
                 strm.Put(buffer);
@@ -166,7 +166,7 @@ namespace Sharp.Domain.Common
                 strm.Put(buffer);
             }
 
-            buffer = new byte[4];
+            buffer = new byte[Total.FormulaTotalSize];
             _bd.ReadI2cEeprom((int)ExtEepromAddress.TotalGeralFormula, buffer);
             strm.Put(buffer);
 
@@ -179,23 +179,23 @@ namespace Sharp.Domain.Common
         public void PutTotais(byte[] data)
         {
             ByteStream strm = new ByteStream(data);
-            byte[] buffer = strm.GetBytes(32);
+            byte[] buffer = strm.GetBytes(Total.DosersTotalSize);
             _bd.WriteI2cEeprom((int)ExtEepromAddress.TotalDosadores, buffer);
 
             int cnt = GetFormulasCount();
 
             if (cnt > 0)
             {
-                buffer = strm.GetBytes(2 * cnt);
+                buffer = strm.GetBytes(Total.FormulaExecsSize * cnt);
                 _bd.WriteI2cEeprom(
                     (int)ExtEepromAddress.TotalFormulaExecs, buffer);
 
-                buffer = strm.GetBytes(2 * cnt);
+                buffer = strm.GetBytes(Total.FormulaCancelsSize * cnt);
                 _bd.WriteI2cEeprom(
                     (int)ExtEepromAddress.TotalFormulaCancels, buffer);
             }
 
-            buffer = strm.GetBytes(4);
+            buffer = strm.GetBytes(Total.FormulaTotalSize);
             _bd.WriteI2cEeprom((int)ExtEepromAddress.TotalGeralFormula, buffer);
         }
 
@@ -343,7 +343,7 @@ namespace Sharp.Domain.Common
 
         public void PutTextos(byte[] data)
         {
-            _bd.WriteI2cEeprom(0x7020, data);
+            _bd.WriteI2cEeprom((int)ExtEepromAddress.Cadastro, data);
         }
 
         /// <summary>
@@ -353,15 +353,15 @@ namespace Sharp.Domain.Common
         /// </summary>
         public void PutAtividade(byte[] data)
         {
-            if (data.Length < 8)
-                _bd.WriteI2cEeprom(0x4140, new byte[] { 0xff });
+            if (data.Length < Constants.Sharp.Log.EntrySize)
+                _bd.WriteI2cEeprom((int)ExtEepromAddress.Log, new byte[] { 0xff });
             else
-                _bd.WriteI2cEeprom(0x4140, data);
+                _bd.WriteI2cEeprom((int)ExtEepromAddress.Log, data);
 
-            if (data.Length < 12000)
+            if (data.Length < Constants.Sharp.Log.Size)
             {
-                _bd.WriteI2cEeprom(0x4140 + data.Length, new byte[] { 0xff });
-                _bd.WriteI2cEeprom(0x7018, new byte[] { 0xff });
+                _bd.WriteI2cEeprom((int)ExtEepromAddress.Log + data.Length, new byte[] { 0xff });
+                _bd.WriteI2cEeprom((int)ExtEepromAddress.LogLastEntry, new byte[] { 0xff });
             }
         }
         #endregion

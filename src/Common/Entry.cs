@@ -25,11 +25,11 @@ namespace Sharp.Domain.Common
 
         private static int GetData(int fidx)
         {
-            return Model[8 * _index + fidx];
+            return Model[Constants.Sharp.Log.EntrySize * _index + fidx];
         }
         private static void SetData(int fidx, int value)
         {
-            Model[8 * _index + fidx] = (byte)value;
+            Model[Constants.Sharp.Log.EntrySize * _index + fidx] = (byte)value;
         }
 
         public static int Mes
@@ -93,7 +93,7 @@ namespace Sharp.Domain.Common
 
         private static void ClearAtividade(ICpu cpu)
         {
-            cpu.Relatorio.Atividades = new Relatorio.Atividade(new byte[8]);
+            cpu.Relatorio.Atividades = new Relatorio.Atividade(new byte[Constants.Sharp.Log.EntrySize]);
             InsertClearEvent(cpu);
         }
 

@@ -45,13 +45,13 @@ namespace Sharp.Domain.Models
             new StringObj("ETAPA 20"),
          };
          // Capacity does not limit Add; the list can still grow past 20.
-         Etapas.Capacity = 20;
+         Etapas.Capacity = EtapasCount;
          Produtos = new List<StringObj>();
-         for(int i = 1; i <= 8; i++)
+         for(int i = 1; i <= ProdutosCount; i++)
          {
             Produtos.Add(new StringObj($"PRODUTO{i}"));
          }
-         Produtos.Capacity = 8;
+         Produtos.Capacity = ProdutosCount;
          // Two empty lines, matching InitialScreenLinesCount.
          InitialScreen = new List<StringObj>() { new StringObj(""), new StringObj("") };
       }

@@ -28,9 +28,9 @@ namespace Sharp.Domain.Models
       {
          //Sempre usa essa versão máxima para leitura de arquivos
          this.Name = nome;
-         this.MajorVersion = 0;
-         this.MinorVersion = 5;
-         this.PatchVersion = 14;
+         this.MajorVersion = Common.Constants.Sharp.LastVersion.Major;
+         this.MinorVersion = Common.Constants.Sharp.LastVersion.Minor;
+         this.PatchVersion = Common.Constants.Sharp.LastVersion.Patch;
          this.SourceType = Type.File;
       }
       public string Name { get; }

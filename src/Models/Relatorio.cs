@@ -17,7 +17,7 @@ namespace Sharp.Domain.Models
          /// <summary>
          /// One counter per dosing product, eight in all.
          /// </summary>
-         public int[] Dosadores { get; } = new int[8];
+         public int[] Dosadores { get; } = new int[Common.Constants.Sharp.Total.DosersCount];
          public TotalFormula TotalFormulas { get; } = new TotalFormula();
          public List<TotalFormula> Formulas { get; } = new List<TotalFormula>();
          public Total() { }
@@ -30,7 +30,7 @@ namespace Sharp.Domain.Models
             {
                Formulas.Add(new TotalFormula());
             }
-            Formulas.Capacity = 40;
+            Formulas.Capacity = Common.Constants.Sharp.Total.FormulaCount;
          }
       }
       [Serializable]
@@ -57,7 +57,7 @@ namespace Sharp.Domain.Models
          /// <summary>
          /// Each activity entry is 8 bytes; throws if no model was set.
          /// </summary>
-         public int EntriesCount => _model.Length / 8;
+         public int EntriesCount => _model.Length / Common.Constants.Sharp.Log.EntrySize;
       }
       public Relatorio(Total totais, Atividade atividades)
       {

@@ -96,7 +96,7 @@ namespace Sharp.Domain.ViewModels
             inStream.OnProgressChanged = onProgress;
             // The stream timeout grows with the board's formula count: CalcSize of that count with
             // 1500, doubled, in milliseconds.
-            int maxTimeMs = Common.Constants.Sharp.Cpu.CalcSize(inStream.GetFormulasCount(), 1500) * 2;
+            int maxTimeMs = Common.Constants.Sharp.Cpu.CalcSize(inStream.GetFormulasCount(), Common.Constants.Sharp.Log.Count) * 2;
             inStream.Setup(maxTimeMs);
             return inStream;
         }

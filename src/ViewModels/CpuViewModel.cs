@@ -195,7 +195,7 @@ namespace Sharp.Domain.ViewModels
         private bool CanAddFormula()
         {
             // The command is enabled only while fewer than 40 formulas exist.
-            return Formulas.Count < 40;
+            return Formulas.Count < Common.Constants.Sharp.Formula.Count;
         }
         public RelayCommandAsync AddFormula
         {

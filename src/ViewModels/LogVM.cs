@@ -83,7 +83,7 @@ namespace Sharp.Domain.ViewModels {
 
         public int Length {
             get {
-                return (_cpu.Relatorio.Atividades.Model != null) ? (_cpu.Relatorio.Atividades.Model.Length / 8) : 0;
+                return (_cpu.Relatorio.Atividades.Model != null) ? (_cpu.Relatorio.Atividades.Model.Length / Common.Constants.Sharp.Log.EntrySize) : 0;
             }
         }
 
@@ -98,16 +98,16 @@ namespace Sharp.Domain.ViewModels {
                 return string.Format("R{0} - {1} {2}", arg1 + 1, formulaName.Trim(), s);
             };
 
-            switch (stt & 0x0f) {
-                case 0x00:
+            switch (stt & (int)LogStatus.DataMask) {
+                case (int)LogStatus.RecInicio:
                     return FormatEvent("iniciou");
-                case 0x01:
+                case (int)LogStatus.RecFim:
                     return FormatEvent("terminou");
-                case 0x02:
+                case (int)LogStatus.RecBlecaute:
                     return FormatEvent("parou por queda de energia");
-                case 0x03:
+                case (int)LogStatus.RecCancelMan:
                     return FormatEvent("foi cancelada manualmente");
-                case 0x04:
+                case (int)LogStatus.RecCancelMaq:
                     return FormatEvent("foi cancelada pela máquina");
                 default:
                     throw new ArgumentException("RecEvent desconhecido");
@@ -121,19 +121,19 @@ namespace Sharp.Domain.ViewModels {
             int arg2 = Entry.Arg2;
 
             // The high nibble of the status picks the record kind: recipe event, dose, or erase.
-            switch (status & 0xf0) {
-                case 0x00:
+            switch (status & (int)LogStatus.TypeMask) {
+                case (int)LogStatus.Rec:
                     return GetRecEvent(status, arg1);
-                case 0x10: {
+                case (int)LogStatus.MdDos: {
                         // The low nibble is the one-based product number, hence the -1 when
                         // indexing Produtos.
-                        var prodIndex = status & 0x0f;
+                        var prodIndex = status & (int)LogStatus.DataMask;
                         // The dose is a 16-bit little-endian value: arg1 low byte, arg2 high;
                         // 0x01,0x02 gives 513 ml.
                         var amt = arg2 * 256 + arg1;
                         return string.Format("D{0} - {1} - {2}ml", prodIndex, _cpu.Cadastro.Produtos[prodIndex - 1].s, amt);
                     }
-                case 0x20:
+                case (int)LogStatus.ClearLog:
                     return "Dados apagados";
                 default:
                     return "Indefinido";

@@ -82,12 +82,11 @@ namespace Sharp.Domain.DomainModels.V0_0_0
         {
             if (pos != null)
                 ba = new ByteStream(DoComm(_outStream.GetFormula, pos.Value));
-            var f = new Formula(ba.GetString(16));
+            var f = new Formula(ba.GetString(Common.Constants.Sharp.Formula.NomeLenght));
             f.Passos.Clear();
-            int size = 4;
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < Common.Constants.Sharp.Formula.PassoCount; i++)
             {
-                var passo = new Passo(ba.GetBytes(size));
+                var passo = new Passo(ba.GetBytes(Common.Constants.Sharp.Formula.PassoSize));
                 // Unknown step ids are mapped to Indefinido so later code only sees defined
                 // values.
                 if (!Enum.IsDefined(typeof(PassoId),passo.Id))
@@ -95,7 +94,7 @@ namespace Sharp.Domain.DomainModels.V0_0_0
                 f.Passos.Add(passo);
             }
             //Remove invalidos
-            for (int i = 99; i >= 0; i--)
+            for (int i = Common.Constants.Sharp.Formula.PassoCount - 1; i >= 0; i--)
             {
                 var passo = f.Passos[i];
                 bool isDefined = Enum.IsDefined(typeof(PassoId), passo.Id);
@@ -122,18 +121,18 @@ namespace Sharp.Domain.DomainModels.V0_0_0
             Cadastro result = new Cadastro();
 
             //Etapas
-            GetStrings(result.Etapas.GetEnumerator(), 16);
+            GetStrings(result.Etapas.GetEnumerator(), Common.Constants.Sharp.Cadastro.EtapaLenght);
 
             //Produtos
-            GetStrings(result.Produtos.GetEnumerator(), 16);
+            GetStrings(result.Produtos.GetEnumerator(), Common.Constants.Sharp.Cadastro.ProductLenght);
 
             //Nem todas tem
             if (ba.Left > 0)
-                GetStrings(result.InitialScreen.GetEnumerator(), 16);
+                GetStrings(result.InitialScreen.GetEnumerator(), Common.Constants.Sharp.Cadastro.InitialScreenLineLenght);
             else
             {
-                for (int i = 0; i < 2; i++)
-                    result.InitialScreen[i] = new StringObj(new String(' ', 16));
+                for (int i = 0; i < Common.Constants.Sharp.Cadastro.InitialScreenLines; i++)
+                    result.InitialScreen[i] = new StringObj(new String(' ', Common.Constants.Sharp.Cadastro.InitialScreenLineLenght));
             }
             return result;
         }

@@ -91,7 +91,7 @@ namespace Sharp.Domain.DomainModels.V0_0_0
         /// </summary>
         protected virtual byte[] GetFormulas()
         {
-            var result = new ByteStream(416 * _cpu.Formulas.Count);
+            var result = new ByteStream(Common.Constants.Sharp.Formula.Size * _cpu.Formulas.Count);
             for (int i = 0; i < _cpu.Formulas.Count; i++)
             {
                 GetFormula(i + 1, result);
@@ -105,16 +105,16 @@ namespace Sharp.Domain.DomainModels.V0_0_0
         protected virtual byte[] GetFormula(int pos, ByteStream data = null)
         {
             Formula f = _cpu.Formulas[pos-1];
-            if (data ==null) data = new ByteStream(416);
-            int size = 16;   //MaxLength
-            data.Put(f.Nome,     size, '\0');
+            if (data ==null) data = new ByteStream(Common.Constants.Sharp.Formula.Size);
+            data.Put(f.Nome, Common.Constants.Sharp.Formula.NomeLenght, '\0');
             foreach (Passo p in f.Passos)
             {
                 data.Put(p.Model);
             }
             // For 5 steps: 416 - (5 * 4 + 16) = 380 bytes skipped. Steps past 100 would make this
             // negative.
-            data.Skip(416 - (f.Passos.Count * 4 + 16));
+            data.Skip(Common.Constants.Sharp.Formula.Size -
+                      (f.Passos.Count * Common.Constants.Sharp.Formula.PassoSize + Common.Constants.Sharp.Formula.NomeLenght));
             return data.Model;
         }
         protected int GetFormulaCount()
@@ -129,7 +129,7 @@ namespace Sharp.Domain.DomainModels.V0_0_0
         /// </summary>
         protected virtual byte[] GetTextos()
         {
-            var ba = new ByteStream(480);
+            var ba = new ByteStream(Common.Constants.Sharp.Cadastro.Size);
 
             void GetStrings(IEnumerator str, int strLen)
             {
@@ -139,9 +139,9 @@ namespace Sharp.Domain.DomainModels.V0_0_0
 
             Cadastro c = _cpu.Cadastro;
 
-            GetStrings(c.Etapas.GetEnumerator(), 16);
-            GetStrings(c.Produtos.GetEnumerator(), 16);
-            GetStrings(c.InitialScreen.GetEnumerator(), 16);
+            GetStrings(c.Etapas.GetEnumerator(), Common.Constants.Sharp.Cadastro.EtapaLenght);
+            GetStrings(c.Produtos.GetEnumerator(), Common.Constants.Sharp.Cadastro.ProductLenght);
+            GetStrings(c.InitialScreen.GetEnumerator(), Common.Constants.Sharp.Cadastro.InitialScreenLineLenght);
 
             return ba.Model;
         }

@@ -15,7 +15,7 @@ namespace Sharp.Domain.DomainModels.V0_0_0
         /// </summary>
         public static byte[] Unbuild(IParams parameters)
         {
-            var result = new byte[29];
+            var result = new byte[Common.Constants.Sharp.Params.Size];
             var paramInfo = new ParamInfo();
             foreach (var item in paramInfo.Items)
             {

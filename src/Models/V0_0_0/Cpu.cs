@@ -15,7 +15,7 @@ namespace Sharp.Domain.Models.V0_0_0
             formulas = value;
             // Setting the list resets its capacity to 40; a list already longer than 40 makes this
             // throw.
-            formulas.Capacity = 40;
+            formulas.Capacity = Common.Constants.Sharp.Formula.Count;
          }
       }
 
