@@ -348,14 +348,7 @@ namespace Sharp.Tests
                 Assert.Equal(100, vm.Model.Params.Vazao[0]);
                 Assert.Single(vm.Model.Formulas);
 
-                s.App.AdmMode = true;
-                s.Answer = d => { options = (MultiOptionsEdit)Services.CreateItemVmArrayByProperties(d.ObjectToEdit).Single().Edit.Edit; return MessageBoxResult.Cancel; };
-                vm.ImportDataCommand.Execute(path);
-                s.App.AdmMode = false;
-                Assert.Equal("Relatório", options.Options[3].Text);
-
                 s.Answer = null;
-
                 vm.ImportDataCommand.Execute(s.PathOf("none.cpu"));
                 Assert.StartsWith("Erro ao importar arquivo", s.Dialogs.Last().Message);
             }

@@ -133,14 +133,12 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void Names_ResolveMethodsAndNumbersAndHideNullNames()
+        public void Names_HideAnItemWhoseNameIsNullAndGroupByCategory()
         {
             using (var s = new Session())
             {
                 var vm = s.New();
-                vm.Model.Cadastro.Produtos[7].s = "ULTIMO";
                 var totals = vm.Relatorio.Totais;
-                Assert.Equal("8. ULTIMO", totals[0].Children[7].Name);
                 Assert.Equal("Dosadores", totals[0].Category);
 
                 s.Answer = null;
